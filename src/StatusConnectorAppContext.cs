@@ -9,6 +9,8 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using Application = System.Windows.Forms.Application;
+using Process = System.Diagnostics.Process;
 
 namespace RubyPresenceLight
 {
@@ -784,7 +786,7 @@ namespace RubyPresenceLight
                 _graphClient = new GraphServiceClient(interactiveCredential, graphScopes);
 
                 // Get information about the status for MS Teams
-                await (_graphClient.Me.Request().GetAsync());
+                await (_graphClient.Me.GetAsync());
                 getUpdatedTeamsStatus();
             }
             catch (Exception e)
@@ -819,7 +821,7 @@ namespace RubyPresenceLight
                 {
                     TeamsLogin();
                 }
-                var presence = await _graphClient.Me.Presence.Request().GetAsync();
+                var presence = await _graphClient.Me.Presence.GetAsync();
                 log.Debug("Graph Presence : " + presence.Availability);
 
                 // Availability is compared as the exact Graph strings. Idle variants share the
