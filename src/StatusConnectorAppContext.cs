@@ -96,11 +96,11 @@ namespace RubyPresenceLight
             trayIcon.BalloonTipClicked += new EventHandler(TrayIcon_BalloonTipClicked);
 
             InitializeSerialPort();
-            InitializePresenceClient();
-            CheckForNewVersion();
 
             //Away timer
             awayTimerInterval = RubyPresenceLight.Properties.Settings.Default.sleep_before_off * 1000 * 60;
+            InitializePresenceClient();
+            CheckForNewVersion();
         }
 
         private void TrayIcon_BalloonTipClicked(object sender, EventArgs e)
@@ -453,8 +453,8 @@ namespace RubyPresenceLight
                     ChangeColors(ledsOff, StatusLightOptions.Off, true);
                     break;
                 case ClientState.SignedIn:
-                    // Availability events are attached on each sign-in, because the signed-out
-                    // path drops the client.
+                    // Availability events are attached on each sign-in. The client is kept
+                    // when signed out, so a later sign-in comes back here.
                     skypeClient.Self.Contact.ContactInformationChanged += ContactInformationChanged;
                     SetPresenceFromSkype();
                     break;
@@ -463,9 +463,6 @@ namespace RubyPresenceLight
                                                         "Use the taskbar icon to manually change your LED color.", ToolTipIcon.Info);
                     log.Info("User has signed out of Skype. Switching to manual mode.");
                     ChangeColors(ledsOff, StatusLightOptions.Off, true);
-                    // Clearing the client means a later reset has to fetch it again through
-                    // GetSkypeClient.
-                    skypeClient = null;
                     break;
                 case ClientState.SigningIn:
                     // While signing in, the default colour is shown.
