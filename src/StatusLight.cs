@@ -11,13 +11,13 @@ namespace RubyPresenceLight
      */
     class StatusLight : IDisposable
     {
-        public SerialPort Port { get; private set; } = new SerialPort();
+        public SerialPort Port { get; } = new SerialPort();
 
         public bool OpenPort(string portName)
         {
             try
             {
-                Port = new SerialPort(portName);
+                Port.PortName = portName;
                 Port.Open();
             }
             catch (Exception)

@@ -28,6 +28,19 @@ namespace RubyPresenceLight.Tests
         }
 
         [Fact]
+        public void LightThatCannotBeOpenedRunsByHand()
+        {
+            Tray.Settings["serial_port"] = "/nonexistent/light";
+            using (Tray tray = new Tray())
+            {
+                Assert.Equal("Off", tray.Checked);
+                tray.Call("InitializeSerialPort");
+                Assert.False(tray.Port.IsOpen);
+                Assert.Equal("Error|Could not connect to the LED light. Is it connected?|Error", Tray.Balloon());
+            }
+        }
+
+        [Fact]
         public void MenuSetsTheLightAndChecksOnlyThatItem()
         {
             using (Light light = new Light())
