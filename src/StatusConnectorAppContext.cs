@@ -1078,8 +1078,8 @@ namespace RubyPresenceLight
         private void StartSleepBeforeOff()
         {
             log.Debug("Starting Sleep Timer.");
-            // Each call starts a fresh thread. All running countdowns share awayActive, so one
-            // StopSleepBeforeOff call ends every one of them.
+            // Each call starts a fresh thread. A countdown runs only while it is awayThread, so an
+            // earlier one ends at its next check, and one StopSleepBeforeOff call ends any of them.
             awayThread = new Thread(() => { TimerElapsed(); });
             awayActive = true;
             awayThread.Start();
@@ -1093,7 +1093,7 @@ namespace RubyPresenceLight
         private void TimerElapsed()
         {
             int countDown = 0;
-            while (awayActive)
+            while (awayActive && awayThread == Thread.CurrentThread)
             {
                 if (countDown < awayTimerInterval)
                 {

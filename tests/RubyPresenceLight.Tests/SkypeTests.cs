@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace RubyPresenceLight.Tests
@@ -62,6 +64,28 @@ namespace RubyPresenceLight.Tests
                 {
                     Assert.Equal("255 255 0 255", light.Next());
                     Assert.True(light.Quiet(3000));
+                }
+            }
+        }
+
+        [Fact]
+        public void AwayAgainCountsTheWholeIntervalAfresh()
+        {
+            File.WriteAllText(clientFile, "SignedIn Free");
+            using (Light light = new Light())
+            {
+                Tray.Settings["serial_port"] = light.Path;
+                using (Tray tray = new Tray())
+                {
+                    Assert.Equal("0 255 0 255", light.Next());
+                    tray.Context.GetType().GetField("awayTimerInterval", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tray.Context, 4000);
+                    File.WriteAllText(clientFile, "SignedIn Away");
+                    Assert.Equal("255 255 0 255", light.Next());
+                    Thread.Sleep(2000);
+                    File.WriteAllText(clientFile, "SignedIn BusyIdle");
+                    Assert.Equal("255 0 0 255", light.Next());
+                    Assert.True(light.Quiet(3000));
+                    Assert.Equal("0 0 0 255", light.Next());
                 }
             }
         }
