@@ -1021,8 +1021,12 @@ namespace RubyPresenceLight
          */
         private void ChangeColors(byte[] rgbColor, StatusLightOptions lightStatus, bool manual)
         {
-            statusLight.SetLEDs(rgbColor);
-            CheckTrayIcon(lightStatus, manual);
+            // The countdown, presence and UI threads all come here, one at a time.
+            lock (statusLight)
+            {
+                statusLight.SetLEDs(rgbColor);
+                CheckTrayIcon(lightStatus, manual);
+            }
         }
 
         /*
