@@ -886,7 +886,7 @@ namespace RubyPresenceLight
          *  with manual selection
          *  
          */
-        private void CheckTrayIcon(StatusLightOptions statusLight, bool manual)
+        private void CheckTrayIcon(StatusLightOptions lightStatus, bool manual)
         {
             // Clear checkmarks
             for (int i = 0; i < trayIconContextMenu.Items.Count; i++)
@@ -904,7 +904,7 @@ namespace RubyPresenceLight
                 // The menu index comes from MenuItemOptions, so the first six menu items must stay
                 // in the same order as that enum (Available..Off at 0..5). Any reordering of the
                 // menu must change both.
-                switch (statusLight)
+                switch (lightStatus)
                 {
                     case StatusLightOptions.Available:
                         ((ToolStripMenuItem)trayIconContextMenu.Items[(int)MenuItemOptions.Available]).Checked = true;
