@@ -783,7 +783,7 @@ namespace RubyPresenceLight
                 _graphClient = new GraphServiceClient(interactiveCredential, graphScopes);
 
                 // Get information about the status for MS Teams
-                await (_graphClient.Me.GetAsync());
+                await _graphClient.Me.GetAsync();
                 getUpdatedTeamsStatus();
             }
             catch (Exception e)
